@@ -58,13 +58,14 @@ namespace KBpReLiPBD
         }
         
         /// <summary>
-        /// Stores both values for later reconnects, then replaces the channel. The old channel is
-        /// neither closed nor aborted here.
+        /// Stores both values for later reconnects, then aborts the old channel and replaces it.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = new KactusDiscovery.ServiceWrapper<IKBpReLiPWCF>(valueA, valueB).Channel;
         }
 
@@ -637,8 +638,8 @@ namespace KBpReLiPBD
         }
 
         /// <summary>
-        /// Abort is needed for a faulted channel, since Close on a faulted channel throws. Only the
-        /// current channel is released; channels replaced by Set_Appserver are not.
+        /// Abort is needed for a faulted channel, since Close on a faulted channel throws. Channels
+        /// replaced earlier were already aborted by Set_Appserver.
         /// </summary>
         public void Dispose()
         {
