@@ -1,20 +1,22 @@
 using System;
+using System.Diagnostics;
 using System.Net;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Runtime.InteropServices;
-using System.ServiceModel;
 using AppServer;
 using KBpReLiPBD;
 using Xunit;
 
 /// <summary>
-/// Each test gets its own stand-in application server on a free loopback port, closed after it.
+/// Each test starts its own stand-in application server process on a free loopback port and
+/// kills it after the test. A separate process is used because aborting a host inside this
+/// process sometimes crashes it under Mono.
 /// </summary>
 public class KBpReLiPTests : IDisposable
 {
     private readonly int port;
-    private ServiceHost host;
+    private Process server;
 
     public KBpReLiPTests()
     {
@@ -22,12 +24,21 @@ public class KBpReLiPTests : IDisposable
         listener.Start();
         port = ((IPEndPoint)listener.LocalEndpoint).Port;
         listener.Stop();
-        host = AppServerService.Open(port);
+        StartServer();
+    }
+
+    // Returns once the server has printed that it listens.
+    private void StartServer()
+    {
+        server = Process.Start(new ProcessStartInfo("mono", "\"" + new Uri(typeof(AppServerService).Assembly.CodeBase).LocalPath + "\" " + port)
+            { UseShellExecute = false, RedirectStandardOutput = true });
+        server.StandardOutput.ReadLine();
     }
 
     public void Dispose()
     {
-        host.Abort();
+        server.Kill();
+        server.WaitForExit();
     }
 
     private KBpReLiP Connect()
@@ -46,11 +57,11 @@ public class KBpReLiPTests : IDisposable
         return bridge;
     }
 
-    // Drops every open link: the host is closed and a new one opened on the same port.
+    // Drops every open link: the server is killed and a new one started on the same port.
     private void DropLink()
     {
-        host.Abort();
-        host = AppServerService.Open(port);
+        Dispose();
+        StartServer();
     }
 
     [Fact]
@@ -192,6 +203,8 @@ public class KBpReLiPTests : IDisposable
         Assert.Equal(0, dataOut);
         Assert.NotEmpty(text);
 
+        // Each reconnect meets a fresh server: Mono's listener may leave a second new link unserved.
+        DropLink();
         e = Assert.Throws<COMException>(() => refused.EjecutarSQL(new object[] { "select 1" }, out dataOut, out text));
         Assert.Equal("Login refused: the user is empty", e.Message);
     }
