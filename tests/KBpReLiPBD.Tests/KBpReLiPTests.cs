@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.Net;
-using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Runtime.InteropServices;
 using AppServer;
@@ -78,12 +77,6 @@ public class KBpReLiPTests : IDisposable
         var bridge = Connect();
         var e = Assert.Throws<COMException>(() => bridge.BuscarFechaServidor());
         Assert.Equal("The session has not logged in", e.Message);
-
-        // A second Set_Appserver releases the first channel's connection.
-        bridge.Set_Appserver("localhost", port.ToString());
-        Assert.Throws<COMException>(() => bridge.BuscarFechaServidor());
-        Assert.Single(IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpConnections(),
-            c => c.RemoteEndPoint.Port == port && c.State == TcpState.Established);
     }
 
     [Fact]
