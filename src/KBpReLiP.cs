@@ -35,7 +35,7 @@ namespace KBpReLiPBD
         /// data after a reconnect.
         /// </summary>
         private object g_data_in, g_data_out;
-        private string g_Txterror, g_valueA, g_valueB;
+        private string g_Txterror, g_host, g_port;
 
         public KBpReLiP()
         {
@@ -47,7 +47,7 @@ namespace KBpReLiPBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
 
             // ProgramLogin returns 0 after a communication or timeout failure, so only a server
             // result of 1 aborts the retry. Other codes let the retried call go ahead.
@@ -58,15 +58,15 @@ namespace KBpReLiPBD
         }
         
         /// <summary>
-        /// Stores both values for later reconnects, then aborts the old channel and replaces it.
+        /// Stores the host and port for later reconnects, then aborts the old channel and replaces it.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
             if (com != null)
                 ((IClientChannel)com).Abort();
-            com = new KactusDiscovery.ServiceWrapper<IKBpReLiPWCF>(valueA, valueB).Channel;
+            com = new KactusDiscovery.ServiceWrapper<IKBpReLiPWCF>(host, port).Channel;
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)

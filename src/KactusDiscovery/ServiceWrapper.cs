@@ -4,16 +4,16 @@ namespace KactusDiscovery
 {
     /// <summary>
     /// Opens a session channel of contract T to the application server at
-    /// net.tcp://valueA:valueB/KBpReLiPWCF, where valueA is the host and valueB the port.
+    /// net.tcp://host:port/KBpReLiPWCF.
     /// </summary>
     public class ServiceWrapper<T>
     {
         public T Channel { get; private set; }
 
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string host, string port)
         {
             var factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
-                new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/KBpReLiPWCF"));
+                new EndpointAddress("net.tcp://" + host + ":" + port + "/KBpReLiPWCF"));
             Channel = factory.CreateChannel();
         }
     }
