@@ -8,7 +8,7 @@ using KBpReLiPBD.ServiceReference;
 namespace KBpReLiPBD
 {
     /// <summary>
-    /// COM-visible bridge that forwards each call to the session-based service channel in com.
+    /// COM-visible bridge that forwards each call to the session-based service channel.
     /// FaultException is passed on with its own message, and other failures become COMException.
     /// Some methods reconnect and retry once after a dropped link.
     /// </summary>
@@ -28,7 +28,7 @@ namespace KBpReLiPBD
         /// Null until Set_Appserver runs, so any call made before it fails with a
         /// NullReferenceException and comes back as a COMException.
         /// </summary>
-        private IKBpReLiPWCF com;
+        private IKBpReLiPWCF channel;
        
         /// <summary>
         /// Last login input and result, kept so InicializaServer can log in again with the same
@@ -64,9 +64,9 @@ namespace KBpReLiPBD
         {
             g_host = host;
             g_port = port;
-            if (com != null)
-                ((IClientChannel)com).Abort();
-            com = new KactusDiscovery.ServiceWrapper<IKBpReLiPWCF>(host, port).Channel;
+            if (channel != null)
+                ((IClientChannel)channel).Abort();
+            channel = new KactusDiscovery.ServiceWrapper<IKBpReLiPWCF>(host, port).Channel;
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)
@@ -81,7 +81,7 @@ namespace KBpReLiPBD
         {
             try
             {
-                object a = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                object a = channel.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 // A null result is returned as DBNull.Value, so the COM client receives a null
                 // variant rather than an empty one.
                 if (a == null)
@@ -95,7 +95,7 @@ namespace KBpReLiPBD
             catch (CommunicationException e)
             {
                 InicializaServer();
-                object a = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                object a = channel.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 if (a == null)
                     return DBNull.Value;
                 return a;
@@ -103,7 +103,7 @@ namespace KBpReLiPBD
             catch (TimeoutException e)
             {
                 InicializaServer();
-                object a = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                object a = channel.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 if (a == null)
                     return DBNull.Value;
                 return a;
@@ -142,7 +142,7 @@ namespace KBpReLiPBD
             }
             try
             {
-                object a = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref p, ref OwnerData);
+                object a = channel.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref p, ref OwnerData);
                 // The array the service returns through ref p is discarded, and the client always
                 // receives "" back in Params.
                 Params = "";
@@ -155,14 +155,14 @@ namespace KBpReLiPBD
             catch (CommunicationException e)
             {
                 InicializaServer();
-                object a = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref p, ref OwnerData);
+                object a = channel.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref p, ref OwnerData);
                 Params = "";
                 return a;
             }
             catch (TimeoutException e)
             {
                 InicializaServer();
-                object a = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref p, ref OwnerData);
+                object a = channel.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref p, ref OwnerData);
                 Params = "";
                 return a;
             }
@@ -191,7 +191,7 @@ namespace KBpReLiPBD
             }
             try
             {
-                return com.AS_DataRequest(ProviderName, p);
+                return channel.AS_DataRequest(ProviderName, p);
             }
             catch (FaultException e)
             {
@@ -200,7 +200,7 @@ namespace KBpReLiPBD
             catch (CommunicationException e)
             {
                 InicializaServer();
-                return com.AS_DataRequest(ProviderName, p);
+                return channel.AS_DataRequest(ProviderName, p);
             }
             catch (TimeoutException e)
             {
@@ -216,7 +216,7 @@ namespace KBpReLiPBD
         {
             try
             {
-                return com.AS_GetProviderNames();
+                return channel.AS_GetProviderNames();
             }
             catch (FaultException e)
             {
@@ -225,7 +225,7 @@ namespace KBpReLiPBD
             catch (CommunicationException e)
             {
                 InicializaServer();
-                return com.AS_GetProviderNames();
+                return channel.AS_GetProviderNames();
             }
             catch (TimeoutException e)
             {
@@ -241,7 +241,7 @@ namespace KBpReLiPBD
         {
             try
             {
-                return com.AS_GetParams(ProviderName, ref OwnerData);
+                return channel.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (FaultException e)
             {
@@ -250,7 +250,7 @@ namespace KBpReLiPBD
             catch (CommunicationException e)
             {
                 InicializaServer();
-                return com.AS_GetParams(ProviderName, ref OwnerData);
+                return channel.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (TimeoutException e)
             {
@@ -266,7 +266,7 @@ namespace KBpReLiPBD
         {
             try
             {
-                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+                return channel.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (FaultException e)
             {
@@ -275,7 +275,7 @@ namespace KBpReLiPBD
             catch (CommunicationException e)
             {
                 InicializaServer();
-                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+                return channel.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (TimeoutException e)
             {
@@ -294,7 +294,7 @@ namespace KBpReLiPBD
         {
             try
             {
-                com.AS_Execute(ProviderName, CommandText, ref Params, ref OwnerData);
+                channel.AS_Execute(ProviderName, CommandText, ref Params, ref OwnerData);
             }
             catch (FaultException e)
             {
@@ -328,7 +328,7 @@ namespace KBpReLiPBD
                 object[] pDataIN = (object[]) p_data_in;
             
                 object[] pDataOUT;
-                int res = com.ProgramLogin(pDataIN, out pDataOUT, out p_txtError);
+                int res = channel.ProgramLogin(pDataIN, out pDataOUT, out p_txtError);
                 p_data_out = pDataOUT;
                 return res;
             }
@@ -371,7 +371,7 @@ namespace KBpReLiPBD
             try
             {
                 object[] outDt;
-                int res = com.Generic(arr, out outDt);
+                int res = channel.Generic(arr, out outDt);
                 pDataOUT = outDt;
                 return res;
             }
@@ -397,7 +397,7 @@ namespace KBpReLiPBD
         {
             try
             {
-                return com.BuscarFechaServidor();
+                return channel.BuscarFechaServidor();
             }
             catch (FaultException e)
             {
@@ -421,7 +421,7 @@ namespace KBpReLiPBD
         {
             try
             {
-                com.ActualizarSalidas(pStCodProg);
+                channel.ActualizarSalidas(pStCodProg);
             }
             catch (FaultException e)
             {
@@ -447,7 +447,7 @@ namespace KBpReLiPBD
             {
                 object[] arr = (object[])pArrPrograma;
                 object[] outDt;
-                com.BuscarPathProgramaArreglo(arr, pStParams, pStTipUsua, pStCodUsua, out outDt);
+                channel.BuscarPathProgramaArreglo(arr, pStParams, pStTipUsua, pStCodUsua, out outDt);
                 pDataOUT = outDt;
             }
             catch (FaultException e)
@@ -472,7 +472,7 @@ namespace KBpReLiPBD
             try
             {
                 object[] arr = (object[])pDataIN;
-                int res = com.GenerarRMT(arr);
+                int res = channel.GenerarRMT(arr);
                 return res;
             }
             catch (FaultException e)
@@ -497,7 +497,7 @@ namespace KBpReLiPBD
             try
             {
                 object[] arr = (object[])pDataIN;
-                com.AsignaEmpresa(arr);
+                channel.AsignaEmpresa(arr);
             }
             catch (FaultException e)
             {
@@ -529,7 +529,7 @@ namespace KBpReLiPBD
             try
             {
                 arr = (object[])pDataIN;
-                res = com.EjecutarSQL(arr, out outDt, out pStError);
+                res = channel.EjecutarSQL(arr, out outDt, out pStError);
                 pDataOUT = outDt;
                 return res;
             }
@@ -542,7 +542,7 @@ namespace KBpReLiPBD
                 InicializaServer();
                 object[] arr2 = (object[])pDataIN;
                 object[] outDt2;
-                int res1 = com.EjecutarSQL(arr2, out outDt2, out pStError);
+                int res1 = channel.EjecutarSQL(arr2, out outDt2, out pStError);
                 pDataOUT = outDt2;
                 return res1;
             }
@@ -551,7 +551,7 @@ namespace KBpReLiPBD
                 InicializaServer();
                 object[] arr1 = (object[])pDataIN;
                 object[] outDt1;
-                int res1 = com.EjecutarSQL(arr1, out outDt1, out pStError);
+                int res1 = channel.EjecutarSQL(arr1, out outDt1, out pStError);
                 pDataOUT = outDt1;
                 return res1;
             }
@@ -569,7 +569,7 @@ namespace KBpReLiPBD
             try
             {
                 object[] arr = (object[])pDataIn, outDt;
-                int res = com.Procesar(arr, out outDt, out pStError);
+                int res = channel.Procesar(arr, out outDt, out pStError);
                 pDataOut = outDt;
                 return res;
             }
@@ -605,7 +605,7 @@ namespace KBpReLiPBD
             try
             {
                 arr = (object[])pDataIn;
-                res = com.Progreso(arr, out outDt, out pStError);
+                res = channel.Progreso(arr, out outDt, out pStError);
                 pDataOut = outDt;
                 return res;
             }
@@ -618,7 +618,7 @@ namespace KBpReLiPBD
                 InicializaServer();
                 object[] arr2 = (object[])pDataIn;
                 object[] outDt2;
-                int res1 = com.Progreso(arr2, out outDt2, out pStError);
+                int res1 = channel.Progreso(arr2, out outDt2, out pStError);
                 pDataOut = outDt2;
                 return res1;
             }
@@ -627,7 +627,7 @@ namespace KBpReLiPBD
                 InicializaServer();
                 object[] arr1 = (object[])pDataIn;
                 object[] outDt1;
-                int res1 = com.Progreso(arr1, out outDt1, out pStError);
+                int res1 = channel.Progreso(arr1, out outDt1, out pStError);
                 pDataOut = outDt1;
                 return res1;
             }
@@ -643,11 +643,11 @@ namespace KBpReLiPBD
         /// </summary>
         public void Dispose()
         {
-            if (com != null)
+            if (channel != null)
             {
-                if (((IClientChannel)com).State == CommunicationState.Faulted)
-                    ((IClientChannel)com).Abort();
-                else ((ICommunicationObject)((IClientChannel)com)).Close();
+                if (((IClientChannel)channel).State == CommunicationState.Faulted)
+                    ((IClientChannel)channel).Abort();
+                else ((ICommunicationObject)((IClientChannel)channel)).Close();
             }
         }
     }
