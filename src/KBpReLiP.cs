@@ -66,7 +66,7 @@ namespace KBpReLiPBD
             g_port = port;
             if (channel != null)
                 ((IClientChannel)channel).Abort();
-            channel = new KactusDiscovery.ServiceWrapper<IKBpReLiPWCF>(host, port).Channel;
+            channel = new ServiceWrapper<IKBpReLiPWCF>(host, port).Channel;
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)
@@ -129,9 +129,7 @@ namespace KBpReLiPBD
                 Params = "";
             }
             object[] p;
-            // The DBNull test can never be true here, because DBNull is not object[]; the array
-            // check alone decides.
-            if (((Params is object[])) && (!(Params is DBNull)))
+            if (Params is object[])
             {
                 p = (object[])Params;
             }
@@ -647,7 +645,7 @@ namespace KBpReLiPBD
             {
                 if (((IClientChannel)channel).State == CommunicationState.Faulted)
                     ((IClientChannel)channel).Abort();
-                else ((ICommunicationObject)((IClientChannel)channel)).Close();
+                else ((IClientChannel)channel).Close();
             }
         }
     }
