@@ -470,8 +470,7 @@ namespace KBpReLiPBD
             try
             {
                 object[] arr = (object[])pDataIN;
-                int res = channel.GenerarRMT(arr);
-                return res;
+                return channel.GenerarRMT(arr);
             }
             catch (FaultException e)
             {
@@ -538,20 +537,18 @@ namespace KBpReLiPBD
             catch (CommunicationException e)
             {
                 InicializaServer();
-                object[] arr2 = (object[])pDataIN;
-                object[] outDt2;
-                int res1 = channel.EjecutarSQL(arr2, out outDt2, out pStError);
-                pDataOUT = outDt2;
-                return res1;
+                arr = (object[])pDataIN;
+                res = channel.EjecutarSQL(arr, out outDt, out pStError);
+                pDataOUT = outDt;
+                return res;
             }
             catch (TimeoutException e)
             {
                 InicializaServer();
-                object[] arr1 = (object[])pDataIN;
-                object[] outDt1;
-                int res1 = channel.EjecutarSQL(arr1, out outDt1, out pStError);
-                pDataOUT = outDt1;
-                return res1;
+                arr = (object[])pDataIN;
+                res = channel.EjecutarSQL(arr, out outDt, out pStError);
+                pDataOUT = outDt;
+                return res;
             }
             catch (Exception e)
             {
@@ -614,20 +611,18 @@ namespace KBpReLiPBD
             catch (CommunicationException e)
             {   
                 InicializaServer();
-                object[] arr2 = (object[])pDataIn;
-                object[] outDt2;
-                int res1 = channel.Progreso(arr2, out outDt2, out pStError);
-                pDataOut = outDt2;
-                return res1;
+                arr = (object[])pDataIn;
+                res = channel.Progreso(arr, out outDt, out pStError);
+                pDataOut = outDt;
+                return res;
             }
             catch (TimeoutException e)
             {
                 InicializaServer();
-                object[] arr1 = (object[])pDataIn;
-                object[] outDt1;
-                int res1 = channel.Progreso(arr1, out outDt1, out pStError);
-                pDataOut = outDt1;
-                return res1;
+                arr = (object[])pDataIn;
+                res = channel.Progreso(arr, out outDt, out pStError);
+                pDataOut = outDt;
+                return res;
             }
             catch (Exception e)
             {
